@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Microsoft.Office.Interop.Outlook;
@@ -44,6 +46,14 @@ namespace SpamCopAddin.Tests {
             Assert.False(outlook.Ribbon.GetVisible(outlook.Control("ContextMenuMultipleItems", new Selection(new[] { mail, note }))));
             Assert.False(outlook.Ribbon.GetVisible(outlook.Control("ContextMenuTestItem", new Selection(new[] { mail }))));
             Assert.False(outlook.Ribbon.GetVisible(outlook.Control("ContextMenuAutoresponderItem", new Selection(new[] { mail }))));
+        }
+
+        [Fact]
+        public void HelpFileLiesWhereTheHelpButtonLooksForIt() {
+            foreach (string lang in new[] { "", "de" }) {
+                string file = Path.Combine(AppDomain.CurrentDomain.SetupInformation.ApplicationBase, lang, Properties.Resources.ProductTitle + ".chm");
+                Assert.StartsWith("ITSF", File.ReadAllText(file));
+            }
         }
     }
 }
