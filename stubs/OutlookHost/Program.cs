@@ -2,7 +2,6 @@
 // new mail and clicks one ribbon control. Outlook itself can't run here.
 // Usage: OutlookHost <ribbonID> <controlId> [file …]
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
