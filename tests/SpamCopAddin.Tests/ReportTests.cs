@@ -9,9 +9,9 @@ namespace SpamCopAddin.Tests {
             "\tby mx.example.org; Mon, 1 Jan 2024 10:00:00 +0000\r\n" +
             "Subject: Billig\r\n";
 
-        private static Outlook ReportTo(string address, bool markAsRead, bool moveToJunkMails) {
+        private static Outlook Report(bool markAsRead, bool moveToJunkMails) {
             var outlook = new Outlook();
-            Settings.ReportSpamTo = address;
+            Settings.ReportSpamTo = "submit.x@spam.spamcop.net";
             Settings.MarkAsRead = markAsRead;
             Settings.MoveToJunkMails = moveToJunkMails;
             return outlook;
@@ -19,7 +19,7 @@ namespace SpamCopAddin.Tests {
 
         [Fact]
         public void ReportFromInspectorIsSentAndTheSpamMarkedReadAndMoved() {
-            var outlook = ReportTo("submit.x@spam.spamcop.net", true, true);
+            var outlook = Report(true, true);
             MailItem spam = outlook.NewMail("spam@example.com", Headers, "Jetzt kaufen!");
 
             outlook.Ribbon.OnReportAsSpamClick(outlook.Control("ReportAsSpam", new Inspector(spam)));
@@ -40,7 +40,7 @@ namespace SpamCopAddin.Tests {
 
         [Fact]
         public void SettingsOffLeaveTheSpamUnreadWhereItIs() {
-            var outlook = ReportTo("submit.x@spam.spamcop.net", false, false);
+            var outlook = Report(false, false);
             MailItem spam = outlook.NewMail("spam@example.com", Headers, "");
             object note = outlook.Folder(OlDefaultFolders.olFolderInbox).Items.Add(OlItemType.olNoteItem);
 
@@ -53,7 +53,7 @@ namespace SpamCopAddin.Tests {
 
         [Fact]
         public void SpamInJunkStaysThere() {
-            var outlook = ReportTo("submit.x@spam.spamcop.net", true, true);
+            var outlook = Report(true, true);
             MailItem spam = outlook.NewMail("spam@example.com", Headers, "");
             spam.Move(outlook.Folder(OlDefaultFolders.olFolderJunk));
 
