@@ -143,8 +143,8 @@ namespace SpamCopAddin {
             // Without a report address nothing is sent. The settings dialog opens instead.
             if (!Settings.IsReportSpamToDefined) {
                 MessageBox.Show(Properties.Resources.ReportSpamTo_Undefined, Properties.Resources.ProductTitle, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1, 0);
-                Settings newSettingsWindow = new Settings();
-                newSettingsWindow.ShowDialog();
+                using (Settings newSettingsWindow = new Settings())
+                    newSettingsWindow.ShowDialog();
             }
             else {
                 Cursor.Current = Cursors.WaitCursor;
@@ -217,8 +217,8 @@ namespace SpamCopAddin {
         /// </summary>
         /// <param name="control">The control.</param>
         public void OnSpamCopSettingsClick(Office.IRibbonControl control) {
-            Settings newSettingsWindow = new Settings();
-            newSettingsWindow.ShowDialog();
+            using (Settings newSettingsWindow = new Settings())
+                newSettingsWindow.ShowDialog();
         }
 
         /// <summary>
@@ -408,6 +408,7 @@ namespace SpamCopAddin {
             var mailHeader = new List<string>();
             byte[] bytes = System.Text.Encoding.UTF8.GetBytes(content);
             int i = 0;
+            bool collect = false;
             for (int j = 0; j < bytes.Length; j++)
             {
                 // Only text that ends in CR LF is examined, so a final line without a line break
@@ -416,25 +417,30 @@ namespace SpamCopAddin {
                 if ((bytes[j] == 13) && (bytes[(j + 1)] == 10))
                 {
                     string text1 = System.Text.Encoding.UTF8.GetString(bytes, i, j - i).Replace("\t", " ");
+                    if (!text1.StartsWith(" ")) collect = true;
 
-                    if (text1.StartsWith("Received:"))
+                    if (text1.StartsWith("Received:", StringComparison.OrdinalIgnoreCase))
                         mailHeader.Add(text1);
-                    else if (text1.StartsWith("From:"))
+                    else if (text1.StartsWith("From:", StringComparison.OrdinalIgnoreCase))
                         mailHeader.Add(text1);
-                    else if (text1.StartsWith("To:"))
+                    else if (text1.StartsWith("To:", StringComparison.OrdinalIgnoreCase))
                         mailHeader.Add(text1);
-                    else if (text1.StartsWith("Subject:"))
+                    else if (text1.StartsWith("Subject:", StringComparison.OrdinalIgnoreCase))
                         mailHeader.Add(text1);
-                    else if (text1.StartsWith("Date:"))
+                    else if (text1.StartsWith("Date:", StringComparison.OrdinalIgnoreCase))
                         mailHeader.Add(text1);
-                    else if (text1.StartsWith("Message-ID:"))
+                    else if (text1.StartsWith("Message-ID:", StringComparison.OrdinalIgnoreCase))
                         mailHeader.Add(text1);
-                    else if (text1.StartsWith("X-Mailer:"))
+                    else if (text1.StartsWith("X-Mailer:", StringComparison.OrdinalIgnoreCase))
                         mailHeader.Add(text1);
-                    else if (text1.StartsWith("Return-Path:"))
+                    else if (text1.StartsWith("Return-Path:", StringComparison.OrdinalIgnoreCase))
                         mailHeader.Add(text1);
-                    else if (!String.IsNullOrEmpty(text1) && mailHeader.Count > 0)
+                    // A line that starts with white space is folded: it continues the header before
+                    // it and is kept only with a kept header.
+                    else if (text1.StartsWith(" ") && collect)
                         mailHeader[mailHeader.Count - 1] += text1;
+                    else
+                        collect = false;
 
                     // Skip the CR LF pair so the next slice starts at the first character of the
                     // next line.

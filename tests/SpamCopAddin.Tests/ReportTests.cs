@@ -7,6 +7,9 @@ namespace SpamCopAddin.Tests {
             "Return-Path: <spam@example.com>\r\n" +
             "Received: from mail.example.com (mail.example.com [192.0.2.1])\r\n" +
             "\tby mx.example.org; Mon, 1 Jan 2024 10:00:00 +0000\r\n" +
+            "Content-Type: text/plain;\r\n" +
+            "\tcharset=utf-8\r\n" +
+            "Message-Id: <1@example.com>\r\n" +
             "Subject: Billig\r\n";
 
         private static Outlook Report(bool markAsRead, bool moveToJunkMails) {
@@ -33,6 +36,7 @@ namespace SpamCopAddin.Tests {
             Assert.Equal("Return-Path: <spam@example.com>\r\n" +
                 "Received: from mail.example.com (mail.example.com [192.0.2.1])\r\n" +
                 "  by mx.example.org; Mon, 1 Jan 2024 10:00:00 +0000\r\n" +
+                "Message-Id: <1@example.com>\r\n" +
                 "Subject: Billig\r\n\r\n\r\nJetzt kaufen!", report.Body);
             Assert.False(spam.UnRead);
             Assert.Same(outlook.Folder(OlDefaultFolders.olFolderJunk), spam.Parent);
