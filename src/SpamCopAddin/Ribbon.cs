@@ -61,10 +61,10 @@ namespace SpamCopAddin {
         internal void ReportAsSpam(MailItem spammail) {
             // This MAPI property holds the transport message headers as one CR LF separated
             // string.
-            string unsafeCode = (string)spammail.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x007D001E");
+            string transportHeaders = (string)spammail.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x007D001E");
             string spamMessage = spammail.Body;
 
-            string reportMessage = ParseHeader(unsafeCode);
+            string reportMessage = ParseHeader(transportHeaders);
 
             Folder folder = (Folder)Globals.SpamCopAddin.Application.Session.GetDefaultFolder(OlDefaultFolders.olFolderDrafts);
             MailItem newSpamReport = (MailItem)folder.Items.Add(OlItemType.olMailItem);
@@ -79,10 +79,10 @@ namespace SpamCopAddin {
 
             if (Settings.MarkAsRead) spammail.UnRead = false;
             NameSpace ns = Globals.SpamCopAddin.Application.GetNamespace(("MAPI"));
-            MAPIFolder inboxParent = (MAPIFolder)spammail.Parent;
+            MAPIFolder parentFolder = (MAPIFolder)spammail.Parent;
             MAPIFolder junkFolder = ns.GetDefaultFolder(OlDefaultFolders.olFolderJunk);
             // The message is moved only if it is not already in the junk folder.
-            if (Settings.MoveToJunkMails && (inboxParent.FolderPath != junkFolder.FolderPath)) spammail.Move(junkFolder);
+            if (Settings.MoveToJunkMails && (parentFolder.FolderPath != junkFolder.FolderPath)) spammail.Move(junkFolder);
         }
         #endregion
 
@@ -104,13 +104,13 @@ namespace SpamCopAddin {
                 if (mail.MessageClass == "IPM.Note" && Settings.OpenBrowser && mail.Sender.Address.ToUpper().Contains(Settings.AutoResponder.ToUpper())) {
                     string urlStart = "http://www.spamcop.net/sc?id=";
                     string mailContent = mail.Body;
-                    int mustBeIndex = mailContent.IndexOf(urlStart);
-                    if (mustBeIndex > -1)
+                    int urlIndex = mailContent.IndexOf(urlStart);
+                    if (urlIndex > -1)
                     {
-                        int i = mailContent.IndexOf('\r', mustBeIndex + urlStart.Length);
+                        int i = mailContent.IndexOf('\r', urlIndex + urlStart.Length);
                         if (i < 0) i = mailContent.Length;
 
-                        string url = mailContent.Substring(mustBeIndex, (i - mustBeIndex)).Trim();
+                        string url = mailContent.Substring(urlIndex, (i - urlIndex)).Trim();
                         Uri expected = new Uri(urlStart);
                         Uri target;
                         // A URL is opened only when its scheme and host match the expected service
@@ -416,29 +416,29 @@ namespace SpamCopAddin {
                 // and 10 never occur inside a multi-byte character.
                 if ((bytes[j] == 13) && (bytes[(j + 1)] == 10))
                 {
-                    string text1 = System.Text.Encoding.UTF8.GetString(bytes, i, j - i).Replace("\t", " ");
-                    if (!text1.StartsWith(" ")) collect = true;
+                    string line = System.Text.Encoding.UTF8.GetString(bytes, i, j - i).Replace("\t", " ");
+                    if (!line.StartsWith(" ")) collect = true;
 
-                    if (text1.StartsWith("Received:", StringComparison.OrdinalIgnoreCase))
-                        mailHeader.Add(text1);
-                    else if (text1.StartsWith("From:", StringComparison.OrdinalIgnoreCase))
-                        mailHeader.Add(text1);
-                    else if (text1.StartsWith("To:", StringComparison.OrdinalIgnoreCase))
-                        mailHeader.Add(text1);
-                    else if (text1.StartsWith("Subject:", StringComparison.OrdinalIgnoreCase))
-                        mailHeader.Add(text1);
-                    else if (text1.StartsWith("Date:", StringComparison.OrdinalIgnoreCase))
-                        mailHeader.Add(text1);
-                    else if (text1.StartsWith("Message-ID:", StringComparison.OrdinalIgnoreCase))
-                        mailHeader.Add(text1);
-                    else if (text1.StartsWith("X-Mailer:", StringComparison.OrdinalIgnoreCase))
-                        mailHeader.Add(text1);
-                    else if (text1.StartsWith("Return-Path:", StringComparison.OrdinalIgnoreCase))
-                        mailHeader.Add(text1);
+                    if (line.StartsWith("Received:", StringComparison.OrdinalIgnoreCase))
+                        mailHeader.Add(line);
+                    else if (line.StartsWith("From:", StringComparison.OrdinalIgnoreCase))
+                        mailHeader.Add(line);
+                    else if (line.StartsWith("To:", StringComparison.OrdinalIgnoreCase))
+                        mailHeader.Add(line);
+                    else if (line.StartsWith("Subject:", StringComparison.OrdinalIgnoreCase))
+                        mailHeader.Add(line);
+                    else if (line.StartsWith("Date:", StringComparison.OrdinalIgnoreCase))
+                        mailHeader.Add(line);
+                    else if (line.StartsWith("Message-ID:", StringComparison.OrdinalIgnoreCase))
+                        mailHeader.Add(line);
+                    else if (line.StartsWith("X-Mailer:", StringComparison.OrdinalIgnoreCase))
+                        mailHeader.Add(line);
+                    else if (line.StartsWith("Return-Path:", StringComparison.OrdinalIgnoreCase))
+                        mailHeader.Add(line);
                     // A line that starts with white space is folded: it continues the header before
                     // it and is kept only with a kept header.
-                    else if (text1.StartsWith(" ") && collect)
-                        mailHeader[mailHeader.Count - 1] += text1;
+                    else if (line.StartsWith(" ") && collect)
+                        mailHeader[mailHeader.Count - 1] += line;
                     else
                         collect = false;
 
@@ -454,19 +454,19 @@ namespace SpamCopAddin {
                     int b = 0;
                     while (b + 65 < mailHeader[j].Length)
                     {
-                        string zw = String.Empty;
-                        if (b > 0) zw += " ";
-                        string zw1 = mailHeader[j].Substring(b, 65);
-                        int index = zw1.LastIndexOf(" ");
+                        string wrappedLine = String.Empty;
+                        if (b > 0) wrappedLine += " ";
+                        string segment = mailHeader[j].Substring(b, 65);
+                        int index = segment.LastIndexOf(" ");
                         // With no space after the first character, a hard break at 65 characters
                         // keeps b moving forward.
-                        if (index <= 0) index = zw1.Length;
-                        zw += zw1.Substring(0, index);
+                        if (index <= 0) index = segment.Length;
+                        wrappedLine += segment.Substring(0, index);
                         b += index; 
-                        if (!String.IsNullOrEmpty(zw.Trim())) formatedHeader.Add(zw);
+                        if (!String.IsNullOrEmpty(wrappedLine.Trim())) formatedHeader.Add(wrappedLine);
                     }
-                    string zw2 = " " + mailHeader[j].Substring(b, mailHeader[j].Length - b);
-                    if (!String.IsNullOrEmpty(zw2.Trim())) formatedHeader.Add(zw2);
+                    string lastLine = " " + mailHeader[j].Substring(b, mailHeader[j].Length - b);
+                    if (!String.IsNullOrEmpty(lastLine.Trim())) formatedHeader.Add(lastLine);
                 }
                 else
                     formatedHeader.Add(mailHeader[j]);
