@@ -78,7 +78,7 @@ namespace SpamCopAddin {
 
 
             if (Settings.MarkAsRead) spammail.UnRead = false;
-            NameSpace ns = Globals.SpamCopAddin.Application.GetNamespace(("MAPI"));
+            NameSpace ns = Globals.SpamCopAddin.Application.GetNamespace("MAPI");
             MAPIFolder parentFolder = (MAPIFolder)spammail.Parent;
             MAPIFolder junkFolder = ns.GetDefaultFolder(OlDefaultFolders.olFolderJunk);
             // The message is moved only if it is not already in the junk folder.
@@ -110,7 +110,7 @@ namespace SpamCopAddin {
                         int i = mailContent.IndexOf('\r', urlIndex + urlStart.Length);
                         if (i < 0) i = mailContent.Length;
 
-                        string url = mailContent.Substring(urlIndex, (i - urlIndex)).Trim();
+                        string url = mailContent.Substring(urlIndex, i - urlIndex).Trim();
                         Uri expected = new Uri(urlStart);
                         Uri target;
                         // A URL is opened only when its scheme and host match the expected service
@@ -237,7 +237,7 @@ namespace SpamCopAddin {
             }
         }
         /// <summary>
-        /// Opens spamcop help in the in default help application
+        /// Opens spamcop help in the default help application
         /// </summary>
         /// <param name="control">The control.</param>
         public void OnSpamCopHelpClick(Office.IRibbonControl control)
@@ -251,7 +251,7 @@ namespace SpamCopAddin {
             try
             {
                 Cursor.Current = Cursors.WaitCursor;
-                Process.Start("hh.exe", AppDomain.CurrentDomain.SetupInformation.ApplicationBase.ToString() + lang + "\\" + Properties.Resources.ProductTitle + ".chm");
+                Process.Start("hh.exe", AppDomain.CurrentDomain.SetupInformation.ApplicationBase + lang + "\\" + Properties.Resources.ProductTitle + ".chm");
             }
             finally
             {
@@ -406,7 +406,7 @@ namespace SpamCopAddin {
         private static string ParseHeader(string content)
         {
             var mailHeader = new List<string>();
-            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(content);
+            byte[] bytes = Encoding.UTF8.GetBytes(content);
             int i = 0;
             bool collect = false;
             for (int j = 0; j < bytes.Length; j++)
@@ -414,9 +414,9 @@ namespace SpamCopAddin {
                 // Only text that ends in CR LF is examined, so a final line without a line break
                 // is never collected. Slicing the UTF-8 bytes at CR LF is safe because bytes 13
                 // and 10 never occur inside a multi-byte character.
-                if ((bytes[j] == 13) && (bytes[(j + 1)] == 10))
+                if ((bytes[j] == 13) && (bytes[j + 1] == 10))
                 {
-                    string line = System.Text.Encoding.UTF8.GetString(bytes, i, j - i).Replace("\t", " ");
+                    string line = Encoding.UTF8.GetString(bytes, i, j - i).Replace("\t", " ");
                     if (!line.StartsWith(" ")) collect = true;
 
                     if (line.StartsWith("Received:", StringComparison.OrdinalIgnoreCase))
